@@ -36,7 +36,6 @@ namespace ExcelToSQLApplication.Controllers
                 builder.InitialCatalog = LoginModel.SQLdatabase;
                 builder.UserID = LoginModel.loginSQL;
                 builder.Password = LoginModel.passwordSQL;
-                builder.Authentication = SqlAuthenticationMethod.SqlPassword;
                 builder.TrustServerCertificate = false;
                 // The connect timeout is 1 second, so Open fails quickly when the server is
                 // unreachable.

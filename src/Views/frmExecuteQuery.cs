@@ -246,56 +246,9 @@ namespace ExcelToSQLApplication.Views
                     }
                     if (demo)
                     {
-                        string query = Query;
-
-                        // The balancing group pairs each "{" with the next "}" and leaves the
-                        // inner text in "final", so "values({_QNazwa}, {Ilosc})" yields "_QNazwa"
-                        // and "Ilosc". Each name is then replaced for this row only, on a fresh
-                        // copy of Query.
-                        Regex r = new Regex(@"(?<open>{).*?(?<final-open>})");
-                        MatchCollection matches = r.Matches(query);
-                        List<string> array = matches.Cast<Match>().Select(m => m.Groups["final"].Value).ToList();
-
                         try
                         {
-                            foreach (var item in array)
-                            {
-                                object value = new object();
-                                // A "_Q" in the placeholder marks a text column. Every "_Q" is
-                                // removed to find the header, so "{_QNazwa}" reads column "Nazwa".
-                                // A header that does not resolve throws KeyNotFoundException,
-                                // which ends the whole run below.
-                                if (item.Contains("_Q")) {
-                                    string strClean = item.Replace("_Q", "");
-                                    value = worksheet.Row(i).Cell(map[strClean]).Value;
-                                }
-                                else
-                                {
-                                    value = worksheet.Row(i).Cell(map[item]).Value;
-                                }
-
-                                // An empty cell becomes the SQL literal null, unquoted, for both
-                                // text and number placeholders.
-                                if (value.Equals(""))
-                                {
-                                    query = query.Replace("{" + item + "}", "null");
-                                }
-                                else
-                                {
-                                    if (item.Contains("_Q"))
-                                    {
-                                        // Text values are wrapped in single quotes with inner
-                                        // quotes doubled, so O'Brien becomes 'O''Brien'.
-                                        query = query.Replace("{" + item + "}", "'" + Convert.ToString(value).Replace("'", "''") + "'");
-
-                                    }
-                                    else
-                                    {
-                                        query = query.Replace("{" + item + "}", FormatNumericValue(value));
-
-                                    }
-                                }
-                            }
+                            string query = PrzygotujZapytanie(i);
 
                             SqlCommand command = new SqlCommand(query);
                             command.Connection = ExcelToSQLApplication.Controllers.SQL.SqlConnection;
@@ -361,6 +314,63 @@ namespace ExcelToSQLApplication.Views
             }
         }
 
+
+        /// <summary>
+        /// The SQL that the run sends for sheet row i, and that the preview shows: every placeholder
+        /// replaced by that row's cell.
+        /// </summary>
+        public static string PrzygotujZapytanie(int i)
+        {
+            string query = Query;
+
+            // The balancing group pairs each "{" with the next "}" and leaves the
+            // inner text in "final", so "values({_QNazwa}, {Ilosc})" yields "_QNazwa"
+            // and "Ilosc". Each name is then replaced for this row only, on a fresh
+            // copy of Query.
+            Regex r = new Regex(@"(?<open>{).*?(?<final-open>})");
+            MatchCollection matches = r.Matches(query);
+            List<string> array = matches.Cast<Match>().Select(m => m.Groups["final"].Value).ToList();
+
+            foreach (var item in array)
+            {
+                object value = new object();
+                // A "_Q" in the placeholder marks a text column. Every "_Q" is
+                // removed to find the header, so "{_QNazwa}" reads column "Nazwa".
+                // A header that does not resolve throws KeyNotFoundException,
+                // which ends the whole run in startQueryButton_Click.
+                if (item.Contains("_Q")) {
+                    string strClean = item.Replace("_Q", "");
+                    value = worksheet.Row(i).Cell(map[strClean]).Value;
+                }
+                else
+                {
+                    value = worksheet.Row(i).Cell(map[item]).Value;
+                }
+
+                // An empty cell becomes the SQL literal null, unquoted, for both
+                // text and number placeholders.
+                if (value.Equals(""))
+                {
+                    query = query.Replace("{" + item + "}", "null");
+                }
+                else
+                {
+                    if (item.Contains("_Q"))
+                    {
+                        // Text values are wrapped in single quotes with inner
+                        // quotes doubled, so O'Brien becomes 'O''Brien'.
+                        query = query.Replace("{" + item + "}", "'" + Convert.ToString(value).Replace("'", "''") + "'");
+
+                    }
+                    else
+                    {
+                        query = query.Replace("{" + item + "}", FormatNumericValue(value));
+
+                    }
+                }
+            }
+            return query;
+        }
 
         /// <summary>
         /// Builds the literal for a number placeholder. A non-string cell value is passed through
