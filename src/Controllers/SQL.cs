@@ -57,6 +57,10 @@ namespace ExcelToSQLApplication.Controllers
                 // Without the refresh, ConfigurationManager keeps the cached section and later
                 // reads would still see the old string.
                 ConfigurationManager.RefreshSection("connectionStrings");
+                // Mono's RefreshSection keeps the cached section, so the database log target is
+                // also given the new string directly.
+                foreach (NLog.Targets.DatabaseTarget target in LogManager.Configuration.AllTargets.OfType<NLog.Targets.DatabaseTarget>())
+                    target.ConnectionString = connectionStringNLog;
         
             }catch(Exception e)
             {
