@@ -13,6 +13,7 @@ namespace ExcelToSQLApplication.Views
         private System.ComponentModel.IContainer components = null;
         public Label polaczenieLabel;
         private Button importButton;
+        private Button uzytkownicyButton;
 
         public frmMenu()
         {
@@ -22,11 +23,20 @@ namespace ExcelToSQLApplication.Views
         private void frmMenu_Load(object sender, EventArgs e)
         {
             polaczenieLabel.Text = "Połączenie:" + SQL.SQL_hostname() + SQL.SQL_username();
+            uzytkownicyButton.Visible = LoginForm.currentUser.isAdmin;
         }
 
         private void importButton_Click(object sender, EventArgs e)
         {
             using (frmExecuteQuery frmView = new frmExecuteQuery())
+            {
+                frmView.ShowDialog(this);
+            }
+        }
+
+        private void uzytkownicyButton_Click(object sender, EventArgs e)
+        {
+            using (frmUzytkownicy frmView = new frmUzytkownicy())
             {
                 frmView.ShowDialog(this);
             }
@@ -45,6 +55,7 @@ namespace ExcelToSQLApplication.Views
         {
             this.polaczenieLabel = new System.Windows.Forms.Label();
             this.importButton = new System.Windows.Forms.Button();
+            this.uzytkownicyButton = new System.Windows.Forms.Button();
             this.SuspendLayout();
             // 
             // polaczenieLabel
@@ -66,12 +77,26 @@ namespace ExcelToSQLApplication.Views
             this.importButton.UseVisualStyleBackColor = false;
             this.importButton.Click += new System.EventHandler(this.importButton_Click);
             // 
+            // uzytkownicyButton
+            // 
+            this.uzytkownicyButton.BackColor = System.Drawing.Color.MidnightBlue;
+            this.uzytkownicyButton.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+            this.uzytkownicyButton.ForeColor = System.Drawing.Color.White;
+            this.uzytkownicyButton.Location = new System.Drawing.Point(232, 60);
+            this.uzytkownicyButton.Name = "uzytkownicyButton";
+            this.uzytkownicyButton.Size = new System.Drawing.Size(200, 40);
+            this.uzytkownicyButton.TabIndex = 1;
+            this.uzytkownicyButton.Text = "Użytkownicy";
+            this.uzytkownicyButton.UseVisualStyleBackColor = false;
+            this.uzytkownicyButton.Click += new System.EventHandler(this.uzytkownicyButton_Click);
+            // 
             // frmMenu
             // 
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(444, 114);
             this.Controls.Add(this.polaczenieLabel);
             this.Controls.Add(this.importButton);
+            this.Controls.Add(this.uzytkownicyButton);
             this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.Name = "frmMenu";
