@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ExcelToSQLApplication.Controllers;
@@ -29,6 +31,11 @@ namespace ExcelToSQLApplication.Tests
             DataTable log = SQL.GetDataTable("select KomunikatTyp, KomunikatSzczegoly, KomunikatNR, NazwaAplikacji from dbo.ProLog where KomunikatTresc = 'wiersz testowy'");
             Assert.Equal(1, log.Rows.Count);
             Assert.Equal(new object[] { 3, "szczegóły zdarzenia", 77, "ExcelToSQLApplication" }, log.Rows[0].ItemArray);
+
+            // The log target has the login and password in memory only, not in the .config file.
+            string plikKonfiguracji = File.ReadAllText(ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).FilePath);
+            Assert.DoesNotContain(LoginModel.loginSQL, plikKonfiguracji);
+            Assert.DoesNotContain(LoginModel.passwordSQL, plikKonfiguracji);
         }
 
         [Fact]
@@ -114,6 +121,16 @@ namespace ExcelToSQLApplication.Tests
             DataTable towary = SQL.GetDataTable("select Nazwa, Ilosc, Opis from Towary order by Ilosc");
             Assert.Equal(new object[] { "Łódź", 3.0, "opis" }, towary.Rows[0].ItemArray);
             Assert.Equal(new object[] { "O'Brien", 12.5, System.DBNull.Value }, towary.Rows[1].ItemArray);
+
+            // A header lower in the sheet: neither it nor the empty rows above it are imported.
+            using (frmExecuteQuery okno = Okna.OknoZArkuszem(Okna.ArkuszPonizej(2, new object[] { "Kraków", 7, "niżej" })))
+            {
+                okno.queryTextBox.Text = "insert into Towary values ({_QNazwa}, {Ilosc}, {_QOpis})";
+                List<string> komunikaty = Okna.Odpowiadaj(() => Okna.Klik(okno, "startQueryButton_Click"), DialogResult.Yes);
+                Assert.Equal("Udało się pomyślnie wykonać zapytania SQL!", komunikaty.Last());
+            }
+            Assert.Equal(3, SQL.GetDataTable("select Nazwa from Towary").Rows.Count);
+            Assert.Equal(new object[] { "Kraków", 7.0, "niżej" }, SQL.GetDataTable("select Nazwa, Ilosc, Opis from Towary where Ilosc = 7").Rows[0].ItemArray);
         }
 
         [Fact]

@@ -86,6 +86,18 @@ namespace ExcelToSQLApplication.Tests
             return plik;
         }
 
+        /// <summary>The same sheet with empty rows above its header.</summary>
+        public static string ArkuszPonizej(int puste, params object[][] wiersze)
+        {
+            string plik = Arkusz(wiersze);
+            using (XLWorkbook skoroszyt = new XLWorkbook(plik))
+            {
+                skoroszyt.Worksheet(1).Row(1).InsertRowsAbove(puste);
+                skoroszyt.Save();
+            }
+            return plik;
+        }
+
         /// <summary>The query window of a signed-in user with the sheet loaded through its button.</summary>
         public static frmExecuteQuery OknoZArkuszem(string plik, bool admin = true)
         {

@@ -66,9 +66,24 @@ namespace ExcelToSQLApplication.Tests
                     Okna.Klik(logowanie, "zalogujButton_Click");
                 }
                 Assert.False(LoginForm.currentUser.isAdmin);
+                Program.rejestr.SetValue("Last_Query", "select 3");
+                Program.rejestr.SetValue("Last_QueryName", "Wlasny");
                 using (frmExecuteQuery zapytania = new frmExecuteQuery())
                 {
-                    Assert.Equal(new[] { "Wlasny" }, ((ComboBox)zapytania.Controls["comboBox1"]).Items.Cast<string>());
+                    ComboBox szablony = (ComboBox)zapytania.Controls["comboBox1"];
+                    Assert.Equal(new[] { "Wlasny" }, szablony.Items.Cast<string>());
+                    // The query as it was at the last run comes back, over the saved template.
+                    Assert.Equal("Wlasny", szablony.Text);
+                    Assert.Equal("select 3", zapytania.queryTextBox.Text);
+
+                    // With no template to save to, a yes keeps the window and the edits.
+                    szablony.SelectedIndex = -1;
+                    zapytania.queryTextBox.Text = "select 4";
+                    zapytania.Show();
+                    List<string> komunikaty = Okna.Odpowiadaj(() => zapytania.Close(), DialogResult.Yes);
+                    Assert.Equal("Nie wybrano istniejącego szablonu, zapytanie nie zostało zapisane.", komunikaty.Last());
+                    Assert.True(zapytania.Visible);
+                    Assert.Equal("select 4", zapytania.queryTextBox.Text);
                 }
 
                 okno.szablonyList.SetItemChecked(okno.szablonyList.Items.IndexOf("Wlasny"), false);

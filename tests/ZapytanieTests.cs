@@ -1,5 +1,9 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
 using System.Windows.Forms;
+using ClosedXML.Excel;
 using ExcelToSQLApplication.Controllers;
 using ExcelToSQLApplication.Models;
 using ExcelToSQLApplication.Views;
@@ -17,6 +21,17 @@ namespace ExcelToSQLApplication.Tests
                 Assert.Equal(new List<string> { "Nazwa", "Ilosc", "Opis" }, frmExecuteQuery.listaNazwKolumn);
                 Assert.Equal("B", frmExecuteQuery.map["Ilosc"]);
                 Assert.Equal(3, ((ListBox)okno.Controls["columnsList"]).Items.Count);
+
+                // A sheet that fails to load leaves no headers of the previous one behind.
+                string pusty = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+                using (XLWorkbook skoroszyt = new XLWorkbook())
+                {
+                    skoroszyt.Worksheets.Add("Pusty");
+                    skoroszyt.SaveAs(pusty);
+                }
+                Assert.Equal(new List<string> { "Wczytanie arkusza nie powiodło się." }, Okna.Odpowiadaj(() => Okna.Klik(okno, "chooseExcelFileButton_Click"), plik: pusty));
+                Assert.Empty(((ListBox)okno.Controls["columnsList"]).Items);
+                Assert.Equal(new List<string> { "Nie wczytano żadnego pliku Excel" }, Okna.Odpowiadaj(() => frmExecuteQuery.checkExecutingConditions()));
             }
         }
 
@@ -26,9 +41,27 @@ namespace ExcelToSQLApplication.Tests
             using (Okna.OknoZArkuszem(Okna.Arkusz(new object[] { "O'Brien", 12.5, null }, new object[] { "x", 2, "y" })))
             {
                 frmExecuteQuery.Query = "insert into T values ({_QNazwa}, {Ilosc}, {_QOpis})";
+                CultureInfo kultura = CultureInfo.CurrentCulture;
+                CultureInfo.CurrentCulture = new CultureInfo("pl-PL");
+                try
+                {
+                    using (frmCheckQuery podglad = new frmCheckQuery())
+                    {
+                        Assert.Equal("insert into T values ('O''Brien', 12.5, null)", podglad.podgladBox.Text);
+                    }
+                }
+                finally
+                {
+                    CultureInfo.CurrentCulture = kultura;
+                }
+            }
+            // The header need not be in row 1: the preview shows the row under it.
+            using (Okna.OknoZArkuszem(Okna.ArkuszPonizej(2, new object[] { "niżej", 1, "x" })))
+            {
+                frmExecuteQuery.Query = "select {_QNazwa}, {Ilosc}";
                 using (frmCheckQuery podglad = new frmCheckQuery())
                 {
-                    Assert.Equal("insert into T values ('O''Brien', " + 12.5.ToString() + ", null)", podglad.podgladBox.Text);
+                    Assert.Equal("select 'niżej', 1", podglad.podgladBox.Text);
                 }
             }
         }

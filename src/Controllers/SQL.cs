@@ -40,25 +40,28 @@ namespace ExcelToSQLApplication.Controllers
                 // The connect timeout is 1 second, so Open fails quickly when the server is
                 // unreachable.
                 builder.ConnectTimeout = 1;
-                // Building a new connection replaces the shared static one. Callers that still
-                // hold the old object keep using it, and every method below works on whatever
+                // Building a new connection replaces the shared static one. The old one is closed
+                // first, so it goes back to the pool, and every method below works on whatever
                 // instance is current.
+                SqlConnection.Close();
                 SqlConnection = new SqlConnection(builder.ConnectionString);
                 string connectionStringNLog = SqlConnection.ConnectionString;
 
-                // Writes the same connection string into the NLog entry of the application's
-                // .config file, so the database log target connects with the same server and
-                // credentials. The entry named "NLog" must already exist, or the indexer returns
-                // null and the catch below runs.
+                // Writes the server and database into the NLog entry of the application's .config
+                // file; the login and password are left out, so they are never on disk in plain
+                // text. The entry named "NLog" must already exist, or the indexer returns null and
+                // the catch below runs.
+                builder.Remove("User ID");
+                builder.Remove("Password");
                 Configuration Cfg = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
                 ConnectionStringsSection csSection = (ConnectionStringsSection)Cfg.GetSection("connectionStrings");
-                csSection.ConnectionStrings["NLog"].ConnectionString = connectionStringNLog;
+                csSection.ConnectionStrings["NLog"].ConnectionString = builder.ConnectionString;
                 Cfg.Save();
                 // Without the refresh, ConfigurationManager keeps the cached section and later
                 // reads would still see the old string.
                 ConfigurationManager.RefreshSection("connectionStrings");
-                // Mono's RefreshSection keeps the cached section, so the database log target is
-                // also given the new string directly.
+                // The database log target is given the whole string, credentials included, in
+                // memory only.
                 foreach (NLog.Targets.DatabaseTarget target in LogManager.Configuration.AllTargets.OfType<NLog.Targets.DatabaseTarget>())
                     target.ConnectionString = connectionStringNLog;
         

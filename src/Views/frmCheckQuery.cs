@@ -16,7 +16,7 @@ namespace ExcelToSQLApplication.Views
             InitializeComponent();
             try
             {
-                podgladBox.Text = frmExecuteQuery.PrzygotujZapytanie(2);
+                podgladBox.Text = frmExecuteQuery.PrzygotujZapytanie(frmExecuteQuery.firstRowIndex + 1);
             }
             catch (Exception ex)
             {

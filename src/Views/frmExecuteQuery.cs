@@ -67,9 +67,10 @@ namespace ExcelToSQLApplication.Views
             try
             {
                 // If the registry value is missing, GetValue returns null and ToString throws, so
-                // the catch leaves the box empty.
-                queryTextBox.Text = Program.rejestr.GetValue("Last_Query").ToString();
+                // the catch leaves the box empty. The template is chosen first, because choosing it
+                // loads its text, and the saved query, edits included, then takes its place.
                 comboBox1.SelectedItem = Program.rejestr.GetValue("Last_QueryName").ToString();
+                queryTextBox.Text = Program.rejestr.GetValue("Last_Query").ToString();
                 CurrentQuery = queryTextBox.Text;
             }
             catch
@@ -147,16 +148,17 @@ namespace ExcelToSQLApplication.Views
                             listaNazwKolumn = new List<string>();
                             map = new Dictionary<string, string>();
                             // Maps each non-empty header in the first used row to its column
-                            // letter, for example "Nazwa" -> "B". Columns with a blank header are
-                            // skipped. A duplicate header makes map.Add throw, and the sheet load
-                            // is reported as failed.
+                            // letter, for example "Nazwa" -> "B". Cell numbers count from the top of
+                            // the used range, so Cell(1) is that row. Columns with a blank header
+                            // are skipped. A duplicate header makes map.Add throw, and the sheet
+                            // load is reported as failed.
                             foreach (var item in columnsRange)
                             {
-                                if (!item.Cell(firstRowIndex).GetValue<string>().Equals(""))
+                                if (!item.Cell(1).GetValue<string>().Equals(""))
                                 {
-                                    listaNazwKolumn.Add(item.Cell(firstRowIndex).GetValue<string>());
+                                    listaNazwKolumn.Add(item.Cell(1).GetValue<string>());
 
-                                    map.Add(item.Cell(firstRowIndex).GetValue<string>(), item.ColumnLetter());
+                                    map.Add(item.Cell(1).GetValue<string>(), item.ColumnLetter());
                                 }
                             }
 
@@ -172,6 +174,9 @@ namespace ExcelToSQLApplication.Views
                             //Logowanie
                             ExcelToSQLApplication.Controllers.Nlog.nlog.Variables(2, "Nieudane wczytanie arkusza o ścieżce: " + filePath + ", treść: " + ex.Message.ToString(), 0);
                             NLog.LogManager.GetLogger("Both").Info("Błąd wczytywania arkusza Excel");
+                            // The headers of an earlier sheet must not stay with this one.
+                            listaNazwKolumn = new List<string>();
+                            columnsList.DataSource = listaNazwKolumn;
 
                             MessageBox.Show("Wczytanie arkusza nie powiodło się.", "Błąd wczytywania arkusza", MessageBoxButtons.OK, MessageBoxIcon.Hand);
                         }
@@ -182,7 +187,7 @@ namespace ExcelToSQLApplication.Views
             {
                 Console.WriteLine(ex.Message);
             }
-            // Runs even when loading failed, and then lists the headers from the previous sheet.
+            // Runs even when loading failed, and then lists no headers.
             foreach (string item in listaNazwKolumn)
             {
                 Console.WriteLine("Nazwa kolumny: " + item);
@@ -210,8 +215,9 @@ namespace ExcelToSQLApplication.Views
             Microsoft.Win32.RegistryKey rejestr;
 
             // The query and its template name are saved before validation, so they persist for the
-            // next start even when the run is refused.
-            rejestr = Microsoft.Win32.Registry.CurrentUser.CreateSubKey("ExcelToSQLApplication");
+            // next start even when the run is refused. The program's own key is used, so no new
+            // handle is opened on each click.
+            rejestr = Program.rejestr;
             rejestr.SetValue("Last_Query", queryTextBox.Text);
             rejestr.SetValue("Last_QueryName", comboBox1.SelectedItem?.ToString() ?? "");
 
@@ -238,14 +244,17 @@ namespace ExcelToSQLApplication.Views
                 //maksymalny numer wiersza w którym są dane
                 for (int i = 2; i <= lastRowUsed; i++)
                 {
-                    // The licence is checked once, on row 10. If the check fails, rows 2 to 9
-                    // (eight rows) have already run and the else branch stops the loop.
+                    // The licence is checked once, on row 10. If the check fails, the data rows up
+                    // to row 9 (eight at most) have already run and the else branch stops the loop.
                     if (i == 10)
                     {
                         demo = ExcelToSQLApplication.Controllers.IN_Demo.CheckFirma(ExcelToSQLApplication.Models.LoginModel.licence);
                     }
                     if (demo)
                     {
+                        // The header row and the empty rows above it are not data.
+                        if (i <= firstRowIndex)
+                            continue;
                         try
                         {
                             string query = PrzygotujZapytanie(i);
@@ -373,17 +382,17 @@ namespace ExcelToSQLApplication.Views
         }
 
         /// <summary>
-        /// Builds the literal for a number placeholder. A non-string cell value is passed through
-        /// Convert.ToString, which uses the current culture. A string cell must parse as an
-        /// invariant-culture number. "12.5" is returned trimmed, but "12,5" throws FormatException,
-        /// and that stops the run like a database error.
+        /// Builds the literal for a number placeholder. A non-string cell value is written with the
+        /// invariant culture, so 12.5 stays "12.5" for SQL whatever the system's decimal separator.
+        /// A string cell must parse as an invariant-culture number. "12.5" is returned trimmed, but
+        /// "12,5" throws FormatException, and that stops the run like a database error.
         /// </summary>
         private static string FormatNumericValue(object value)
         {
             string text = value as string;
             if (text == null)
             {
-                return Convert.ToString(value);
+                return Convert.ToString(value, CultureInfo.InvariantCulture);
             }
             decimal parsed;
             if (!decimal.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
@@ -590,6 +599,14 @@ namespace ExcelToSQLApplication.Views
                 DialogResult result = MessageBox.Show("Czy zapisać query przed wyjściem? (" + comboBox1.Text + ")", "Info", MessageBoxButtons.YesNo, MessageBoxIcon.Asterisk);
                 if (result == DialogResult.Yes)
                 {
+                    // The update finds its row by name, so without a template of that name nothing
+                    // would be saved: the window stays open with the edits.
+                    if (!comboBox1.Items.Contains(comboBox1.Text))
+                    {
+                        MessageBox.Show("Nie wybrano istniejącego szablonu, zapytanie nie zostało zapisane.", "Info", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                        e.Cancel = true;
+                        return;
+                    }
                     Query = queryTextBox.Text;
                     UpdateQuery();
                 }
