@@ -115,8 +115,7 @@ namespace ExcelToSQLApplication.Controllers
             }
             catch (Exception error)
             {
-                    NLog.Logger logger = LogManager.GetLogger("File");
-                    logger.Error("pobranie string " + error + " Pytanie:" + commandSQL.CommandText);
+                    LogManager.GetLogger("File").Error("pobranie string " + error + " Pytanie:" + commandSQL.CommandText);
                     LogManager.GetCurrentClassLogger().Error("Bląd podczas wykonania polecenia SQL " + commandSQL.CommandText + " : " + error.Message + ".");
 
                 return "";
@@ -147,8 +146,7 @@ namespace ExcelToSQLApplication.Controllers
             }
             catch (Exception error)
             {
-                NLog.Logger logger = LogManager.GetLogger("File");
-                logger.Error("pobranie int" + error + " Pytanie:" + commandSQL.CommandText);
+                LogManager.GetLogger("File").Error("pobranie int" + error + " Pytanie:" + commandSQL.CommandText);
                 return 0;
             }
             return result;
@@ -268,8 +266,7 @@ namespace ExcelToSQLApplication.Controllers
             catch (Exception error)
             {
                 LogManager.GetCurrentClassLogger().Error("Błąd generowania tablicy: zapytanie " + query + " , szczegóły błędu: " + error.Message);
-                NLog.Logger logger = LogManager.GetLogger("File");
-                logger.Error("Błąd generowania tablicy:" + error + " Zapytanie:" + query);
+                LogManager.GetLogger("File").Error("Błąd generowania tablicy:" + error + " Zapytanie:" + query);
             }
 
 

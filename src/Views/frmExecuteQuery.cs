@@ -172,7 +172,7 @@ namespace ExcelToSQLApplication.Views
                         catch (Exception ex)
                         {
                             //Logowanie
-                            ExcelToSQLApplication.Controllers.Nlog.nlog.Variables(2, "Nieudane wczytanie arkusza o ścieżce: " + filePath + ", treść: " + ex.Message.ToString(), 0);
+                            ExcelToSQLApplication.Controllers.Nlog.nlog.Variables(2, "Nieudane wczytanie arkusza o ścieżce: " + filePath + ", treść: " + ex.Message, 0);
                             NLog.LogManager.GetLogger("Both").Info("Błąd wczytywania arkusza Excel");
                             // The headers of an earlier sheet must not stay with this one.
                             listaNazwKolumn = new List<string>();
@@ -212,14 +212,12 @@ namespace ExcelToSQLApplication.Views
             //demo
             ExcelToSQLApplication.Controllers.IN_Demo.CountStart();
             bool demo = true;
-            Microsoft.Win32.RegistryKey rejestr;
 
             // The query and its template name are saved before validation, so they persist for the
             // next start even when the run is refused. The program's own key is used, so no new
             // handle is opened on each click.
-            rejestr = Program.rejestr;
-            rejestr.SetValue("Last_Query", queryTextBox.Text);
-            rejestr.SetValue("Last_QueryName", comboBox1.SelectedItem?.ToString() ?? "");
+            Program.rejestr.SetValue("Last_Query", queryTextBox.Text);
+            Program.rejestr.SetValue("Last_QueryName", comboBox1.SelectedItem?.ToString() ?? "");
 
             if (!checkExecutingConditions())
             {
@@ -290,7 +288,7 @@ namespace ExcelToSQLApplication.Views
                                 incorrect_counter++;
 
                                 //Logowanie zdarzenia z błędem
-                                ExcelToSQLApplication.Controllers.Nlog.nlog.Variables(2, $"Numer wiersza: {i}, treść błędu zwróconego przez bazę danych: {ex.Message.ToString()}", 0);
+                                ExcelToSQLApplication.Controllers.Nlog.nlog.Variables(2, $"Numer wiersza: {i}, treść błędu zwróconego przez bazę danych: {ex.Message}", 0);
                                 NLog.LogManager.GetLogger("Both").Info("Błąd podczas wykonywania zapytania SQL");
                                 Thread.Sleep(50);
 
@@ -342,7 +340,7 @@ namespace ExcelToSQLApplication.Views
 
             foreach (var item in array)
             {
-                object value = new object();
+                object value;
                 // A "_Q" in the placeholder marks a text column. Every "_Q" is
                 // removed to find the header, so "{_QNazwa}" reads column "Nazwa".
                 // A header that does not resolve throws KeyNotFoundException,
@@ -500,8 +498,7 @@ namespace ExcelToSQLApplication.Views
 
                 if (frmProcedureName.name != "")
                 {
-                    DataTable dt = new DataTable();
-                    dt = ExcelToSQLApplication.Controllers.SQL.GetDataTable("select Preg_Id from [AO].[PRP_Excel2SQL_Queries] where Preg_Name= '" + frmProcedureName.name.Replace("'", "''") + "'");
+                    DataTable dt = ExcelToSQLApplication.Controllers.SQL.GetDataTable("select Preg_Id from [AO].[PRP_Excel2SQL_Queries] where Preg_Name= '" + frmProcedureName.name.Replace("'", "''") + "'");
 
                     // Insert only when no template has this name, so names stay unique.
                     if (dt.Rows.Count < 1)
@@ -635,7 +632,7 @@ namespace ExcelToSQLApplication.Views
             }
 
             var objTyp = selectedItem.ToString();
-            var searchObj = ("{" + objTyp + "}");
+            var searchObj = "{" + objTyp + "}";
             var replaceObj = "{_Q" + objTyp + "}";
             if (!currQueryText.Contains(searchObj))
             {
@@ -646,8 +643,7 @@ namespace ExcelToSQLApplication.Views
                 }
             }
 
-            var newTextQuery = currQueryText.Replace(searchObj, replaceObj);
-            queryTextBox.Text = newTextQuery;
+            queryTextBox.Text = currQueryText.Replace(searchObj, replaceObj);
         }
 
         /// <summary>
@@ -676,8 +672,7 @@ namespace ExcelToSQLApplication.Views
 
             if (currQueryText.Contains(searchObf))
             {
-                var newTextQuery = currQueryText.Replace(searchObf, replaceObj);
-                queryTextBox.Text = newTextQuery;
+                queryTextBox.Text = currQueryText.Replace(searchObf, replaceObj);
             }
             else
             {
