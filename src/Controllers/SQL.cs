@@ -196,13 +196,13 @@ namespace ExcelToSQLApplication.Controllers
                         // expected fingerprint is reported as -2 and not as success.
                         SqlCommand commandSQL2 = new SqlCommand("select SUM(CONVERT(float,CHECKSUM(name,xusertype,length))) from syscolumns where id=object_ID('ProLog')");
                         commandSQL2.Connection = SqlConnection;
-                        object returnedvalue = commandSQL2.ExecuteScalar();
-                        if (returnedvalue.Equals(DBNull.Value)) {
+                        object returnedValue2 = commandSQL2.ExecuteScalar();
+                        if (returnedValue2.Equals(DBNull.Value)) {
                             return 0;
                         }
                         else
                         {
-                            crc = Convert.ToInt64(returnedvalue);
+                            crc = Convert.ToInt64(returnedValue2);
 
                             // The expected value is a fingerprint of the table's columns: CHECKSUM
                             // over name, type id and length for each column, summed as float.
@@ -242,7 +242,7 @@ namespace ExcelToSQLApplication.Controllers
                     return 0;
                 }
             }
-            catch (Exception errorLogin)
+            catch (Exception error)
             {
                 return 0;
             }
@@ -838,7 +838,7 @@ namespace ExcelToSQLApplication.Controllers
         /// </summary>
         public static List<string> GetUserPatternsNames(int userId)
         {
-            List<string> nickNames = new List<string>();
+            List<string> patternNames = new List<string>();
             string procedure = "AO.ExcelWyswietlNazwySzablonow";
 
             try
@@ -856,8 +856,8 @@ namespace ExcelToSQLApplication.Controllers
 
                 foreach (DataRow row in dataTable.Rows)
                 {
-                    string nick = row["Preg_Name"].ToString();
-                    nickNames.Add(nick);
+                    string patternName = row["Preg_Name"].ToString();
+                    patternNames.Add(patternName);
                 }
             }
             catch(Exception error)
@@ -868,7 +868,7 @@ namespace ExcelToSQLApplication.Controllers
             }
 
 
-            return nickNames;
+            return patternNames;
         }
 
         public static string GetScheduleText(string scheduleName)

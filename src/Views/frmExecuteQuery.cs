@@ -336,9 +336,9 @@ namespace ExcelToSQLApplication.Views
             // copy of Query.
             Regex r = new Regex(@"(?<open>{).*?(?<final-open>})");
             MatchCollection matches = r.Matches(query);
-            List<string> array = matches.Cast<Match>().Select(m => m.Groups["final"].Value).ToList();
+            List<string> placeholders = matches.Cast<Match>().Select(m => m.Groups["final"].Value).ToList();
 
-            foreach (var item in array)
+            foreach (var item in placeholders)
             {
                 object value;
                 // A "_Q" in the placeholder marks a text column. Every "_Q" is
@@ -420,7 +420,7 @@ namespace ExcelToSQLApplication.Views
             //Sprawdzanie warunków, zwrócenie wyniku false, gdy nie są spełnione
             Regex r = new Regex(@"(?<open>{).*?(?<final-open>})");
             MatchCollection matches = r.Matches(Query);
-            List<string> array = matches.Cast<Match>().Select(m => m.Groups["final"].Value).ToList();
+            List<string> placeholders = matches.Cast<Match>().Select(m => m.Groups["final"].Value).ToList();
 
             List<string> unknown = new List<string>();
 
@@ -431,7 +431,7 @@ namespace ExcelToSQLApplication.Views
                 return false;
             }
 
-            foreach (var item in array)
+            foreach (var item in placeholders)
             {
                 if (!listaNazwKolumn.Contains(item))
                 {
@@ -667,12 +667,12 @@ namespace ExcelToSQLApplication.Views
             }
 
             var objTyp = selectedItem.ToString();
-            var searchObf = "{_Q" + objTyp + "}";
+            var searchObj = "{_Q" + objTyp + "}";
             var replaceObj = "{" + objTyp + "}";
 
-            if (currQueryText.Contains(searchObf))
+            if (currQueryText.Contains(searchObj))
             {
-                queryTextBox.Text = currQueryText.Replace(searchObf, replaceObj);
+                queryTextBox.Text = currQueryText.Replace(searchObj, replaceObj);
             }
             else
             {
